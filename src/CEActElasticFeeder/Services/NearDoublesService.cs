@@ -1,6 +1,4 @@
-using CECommon.Extensions;
 using CECommon.Interfaces;
-using CECommon.Routing;
 using CEActElasticFeeder.Settings;
 using System;
 using System.Linq;
