@@ -36,7 +36,7 @@ public class ExporterTests
 
     private static bool Export(DocumentProcess process, string indexName) =>
         new Exporter(new Progress<ProgressMessage>(), 1, CancellationToken.None).Execute(process,
-            new ExportSettings { HostName = Url, UserName = "elastic", Password = "secret", IndexName = indexName }, null);
+            new ExportSettings { HostName = Url, UserName = "elastic", Password = "secret", IndexName = indexName, CertificateFingerprint = "AB:CD" }, null);
 
     [Fact]
     public void Export_CreatesFirstIndexAndStoresJoinedWordsRoutedByDossier()
@@ -52,6 +52,7 @@ public class ExporterTests
         Assert.Equal(id, source.GetProperty("documentId").GetString());
         Assert.Equal("Hello dossier world ", source.GetProperty("content").GetString());
         Assert.Equal(42, source.GetProperty("dossierId").GetInt32());
+        Assert.Equal("AB:CD", ElasticsearchClientProvider.GetClient().ElasticsearchClientSettings.CertificateFingerprint);
 
         var second = new DocumentProcess { ProcessIdExternal = "43" };
         second.Attachments.Add(NewDocument(["again"]));

@@ -6,7 +6,7 @@ public static class ElasticsearchClientProvider
     private static readonly object _lock = new object();
     private static ElasticsearchClient _client;
 
-    public static ElasticsearchClient InitializeClient(string hostName, string userName, string password,string defaultIndex)
+    public static ElasticsearchClient InitializeClient(string hostName, string userName, string password,string defaultIndex, string certificateFingerprint)
     {
         if (_client == null)
         {
@@ -16,7 +16,8 @@ public static class ElasticsearchClientProvider
                 {
                     var settings = new ElasticsearchClientSettings(new Uri(hostName))
                         .Authentication(new BasicAuthentication(userName, password))
-                        .DefaultIndex(defaultIndex);
+                        .DefaultIndex(defaultIndex)
+                        .CertificateFingerprint(certificateFingerprint);
 
                     _client = new ElasticsearchClient(settings);
                 }

@@ -51,7 +51,7 @@ namespace CEActElasticFeeder.Services
                 var doc = docProcess.Attachments[0];
                 docProcess.SelectedDocument = doc;
 
-                _elasticClient = ElasticsearchClientProvider.InitializeClient(settings.HostName, settings.UserName, settings.Password, settings.IndexName);
+                _elasticClient = ElasticsearchClientProvider.InitializeClient(settings.HostName, settings.UserName, settings.Password, settings.IndexName, settings.CertificateFingerprint);
 
                 StringBuilder sb = new();
                 foreach (var page in doc.Media[0].OcrResults[0].Pages)
