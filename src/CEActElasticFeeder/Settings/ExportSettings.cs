@@ -26,23 +26,23 @@ namespace CEActElasticFeeder.Settings
         {
             XmlElement xnSettings = xml.CreateElement(this.GetType().FullName);
             xnSettings = SaveBaseToXml(xml, xnSettings);
-            XmlElement xnT1 = xml.CreateElement("HostName");
-            xnT1.InnerText = HostName;
-            xnSettings.AppendChild(xnT1);
-            XmlElement xnT2 = xml.CreateElement("UserName");
-            xnT2.InnerText = UserName;
-            xnSettings.AppendChild(xnT2);
-            XmlElement xnT3 = xml.CreateElement("IndexName");
-            xnT3.InnerText = IndexName;
-            xnSettings.AppendChild(xnT3);
-            XmlElement xnT4 = xml.CreateElement("CertificateFingerprint");
-            xnT4.InnerText = CertificateFingerprint;
-            xnSettings.AppendChild(xnT4);
-            XmlElement xnT5 = xml.CreateElement("Password");
+            XmlElement xnHostName = xml.CreateElement("HostName");
+            xnHostName.InnerText = HostName;
+            xnSettings.AppendChild(xnHostName);
+            XmlElement xnUserName = xml.CreateElement("UserName");
+            xnUserName.InnerText = UserName;
+            xnSettings.AppendChild(xnUserName);
+            XmlElement xnIndexName = xml.CreateElement("IndexName");
+            xnIndexName.InnerText = IndexName;
+            xnSettings.AppendChild(xnIndexName);
+            XmlElement xnCertificateFingerprint = xml.CreateElement("CertificateFingerprint");
+            xnCertificateFingerprint.InnerText = CertificateFingerprint;
+            xnSettings.AppendChild(xnCertificateFingerprint);
+            XmlElement xnPassword = xml.CreateElement("Password");
             var passKey = CECommon.PasswordEncryptor.GenerateAPassKey("<PASS_KEY>");
-            var passWordEncr = CECommon.PasswordEncryptor.Encrypt(this.Password, passKey);
-            xnT5.InnerText = passWordEncr.ToString();
-            xnSettings.AppendChild(xnT5);
+            var encryptedPassword = CECommon.PasswordEncryptor.Encrypt(this.Password, passKey);
+            xnPassword.InnerText = encryptedPassword.ToString();
+            xnSettings.AppendChild(xnPassword);
             return xnSettings;
         }
 
