@@ -67,9 +67,9 @@ namespace CEActElasticFeeder.Services
 
                     string id = docProcess.ProcessIdExternal ?? docProcess.ProcessId.ToString();
                     int dossierId = int.Parse(id);
-                    string currentindex = await ResolveCurrentWriteIndexAsync(settings.IndexName, _ct);
+                    string currentIndex = await ResolveCurrentWriteIndexAsync(settings.IndexName, _ct);
                     return await IndexDocumentAsync(
-                        currentindex,
+                        currentIndex,
                         new ElasticDocumentDto()
                         {
                             Id = doc.DocumentIdExternal,
